@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Limit60FPS : MonoBehaviour {
+
+	void Awake () {
+		Application.targetFrameRate = 60;
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class QuickAccessSlot : Slot
+{
+    public QuickAccessSlot() : base() { }
+
+    public override void OnDrop(PointerEventData eventData)
+    {
+        base.OnDrop(eventData);
+
+        // Runs after the base drop logic, so it tags whichever item now occupies this slot.
+        ItemData.Container = SlotContainer.QuickAccess;
+    }
+}
