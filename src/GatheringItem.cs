@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameEnums;
 
 public class GatheringItem : Photon.MonoBehaviour
 {

@@ -421,6 +421,7 @@ public class Inventory : MonoBehaviour
 
         ItemData itemData = itemGO.GetComponent<ItemData>();
         itemData.Initialize(slot, newItem);
+        itemData.Container = container;
     }
 
     /// <summary>

@@ -60,7 +60,7 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
                 break;
         }
         if (canDelete)
-            Destroy(gameObject);
+            Destroy();
         Inventory.Instance.SaveLocalInventoryItems();
     }
 

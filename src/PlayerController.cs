@@ -199,10 +199,11 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
 
             this.inventory = GameObject.Find("InventoryCanvas").GetComponent<Inventory>();
 
+            this.inventory.LoadLocalInventoryItems();
+
             if (!EncryptedPlayerPrefs.HasKey("InventoryItems"))
                 this.inventory.AddItem(ItemDatabase.Instance.GetItemByID(this.inventory.hammerID));
 
-            this.inventory.LoadLocalInventoryItems();
             AmmoHandler.LoadAll();
 
             // Load player overall health

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+[System.Serializable]
+public class FootStep
+{
+    public string tag;
+    public AudioClip[] rightFootSoundEffects;
+    public AudioClip[] leftFootSoundEffects;
+}

@@ -1,0 +1,38 @@
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0> (runtime listeners only).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events;
+
+public delegate void UnityAction();
+public delegate void UnityAction<T0>(T0 arg0);
+
+// Runtime listeners are not serialized: a clone has none.
+[Serializable]
+public abstract class UnityEventBase {
+    [NonSerialized] List<Delegate> m_Listeners;
+
+    protected List<Delegate> Listeners => m_Listeners ??= new List<Delegate>();
+
+    protected void Add(Delegate listener) {
+        if (listener != null) Listeners.Add(listener);
+    }
+}
+
+[Serializable]
+public class UnityEvent : UnityEventBase {
+    public void AddListener(UnityAction call) => Add(call);
+
+    public void Invoke() {
+        foreach (Delegate listener in Listeners.ToArray()) ((UnityAction)listener)();
+    }
+}
+
+[Serializable]
+public class UnityEvent<T0> : UnityEventBase {
+    public void AddListener(UnityAction<T0> call) => Add(call);
+
+    public void Invoke(T0 arg0) {
+        foreach (Delegate listener in Listeners.ToArray()) ((UnityAction<T0>)listener)(arg0);
+    }
+}
