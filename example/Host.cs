@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,12 +27,37 @@ public static class Host
     public static void Start()
     {
         EngineStandIn.Reset();
+        ResetGameStatics();
         hovered = null;
         HasQuit = false;
         Prefabs.Register();
         Scenes.Register();
         SceneManager.LoadScene("Login");
         EngineStandIn.Frame();
+    }
+
+    // A new start of the program: the game's static fields (GUIMaster.isPaused, PlayerController.skinColorIndex,
+    // the Instance singletons...) go back to their initial values, as a fresh process (Unity's domain reload) has them.
+    static void ResetGameStatics()
+    {
+        foreach (Type type in typeof(PlayerController).Assembly.GetTypes())
+        {
+            if (type.IsGenericTypeDefinition)
+            {
+                continue;
+            }
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly)
+                {
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+            }
+            if (type.TypeInitializer != null)
+            {
+                type.TypeInitializer.Invoke(null, null);
+            }
+        }
     }
 
     public static void Main(string[] args)
@@ -123,17 +149,6 @@ public static class Host
             case "player":
                 PhotonServerStandIn.JoinPlayer(Rest(words, 1));
                 break;
-            case "debug":
-                {
-                    PlayerController pc = PlayerController.Instance;
-                    Camera cam = pc.GetComponentInChildren<CameraController>().fpsCamera;
-                    Vector3 o = pc.transform.position + Vector3.up * 1.6f;
-                    RaycastHit h;
-                    bool hit = Physics.Raycast(o, cam.transform.forward, out h, 20, pc.interactiveLayerMask);
-                    output.AppendLine("pos " + pc.transform.position + " fwd " + cam.transform.forward + " hit " + hit + " " + (hit ? h.transform.name + " " + h.transform.position + " " + h.point : ""));
-                    foreach (Collider c in UnityEngine.Object.FindObjectsOfType<Collider>()) output.AppendLine(c.name + " " + c.bounds.min + " " + c.bounds.max + " layer " + c.gameObject.layer + " en " + c.enabled);
-                }
-                return;
             case "disconnect":
                 PhotonNetwork.Disconnect();
                 break;

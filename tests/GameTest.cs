@@ -34,6 +34,7 @@ public abstract class GameTest : IDisposable
         GUIMaster.isPaused = false;
         PlayerController.skinColorIndex = 0;
         Host.Start();
+        EngineStandIn.Frame();
     }
 
     /// <summary>

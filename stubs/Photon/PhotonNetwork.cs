@@ -9,6 +9,7 @@ public static class PhotonNetwork {
     public static bool automaticallySyncScene;
     internal static readonly List<RoomInfo> rooms = new List<RoomInfo>();
     internal static bool connected, insideLobby;
+    static readonly Queue<(string, object[])> callbacks = new Queue<(string, object[])>();
     public static PhotonPlayer player { get; private set; } = new PhotonPlayer("");
     public static RoomInfo room { get; private set; }
     public static bool inRoom => room != null;
@@ -16,7 +17,18 @@ public static class PhotonNetwork {
     public static PhotonPlayer[] otherPlayers => room == null ? new PhotonPlayer[0] : room.players.FindAll(p => p != player).ToArray();
 
     [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void Init() => EngineStandIn.Resetting += () => {
+    internal static void Init() {
+        EngineStandIn.Dispatching += () => {
+            while (callbacks.Count > 0) {
+                var (message, args) = callbacks.Dequeue();
+                EngineStandIn.Broadcast(message, args);
+            }
+        };
+        EngineStandIn.Resetting += Clear;
+    }
+
+    static void Clear() {
+        callbacks.Clear();
         autoJoinLobby = true;
         automaticallySyncScene = connected = insideLobby = false;
         rooms.Clear();
@@ -24,7 +36,7 @@ public static class PhotonNetwork {
         player = new PhotonPlayer("");
         PhotonView.views.Clear();
         PhotonView.lastViewID = 0;
-    };
+    }
 
     public static bool ConnectToBestCloudServer(string gameVersion) => Connect();
     public static bool ConnectToRegion(CloudRegionCode region, string gameVersion) => Connect();
@@ -133,7 +145,8 @@ public static class PhotonNetwork {
     }
 
     internal static RoomInfo FindRoom(string roomName) => rooms.Find(r => r.name == roomName);
-    internal static void Broadcast(string message, params object[] args) => EngineStandIn.Broadcast(message, args);
+    // Callbacks arrive as the server's answers do: in the next frame, not inside the call that caused them.
+    internal static void Broadcast(string message, params object[] args) => callbacks.Enqueue((message, args));
 }
 
 public static class PhotonServerStandIn {

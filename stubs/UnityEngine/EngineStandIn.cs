@@ -10,6 +10,8 @@ public static class EngineStandIn {
     public const string DataFolderVariable = "GAME_DATA_FOLDER";
 
     public static event Action Resetting;
+    // Raised each frame before FixedUpdate: where the network stand-in delivers its callbacks.
+    internal static event Action Dispatching;
 
     internal static readonly List<GameObject> objects = new();
     internal static readonly List<Object> pendingDestroys = new();
@@ -103,6 +105,7 @@ public static class EngineStandIn {
                 Send(behaviour, "Start");
             }
         }
+        Dispatching?.Invoke();
         SendToStarted("FixedUpdate");
         Physics.Step(dt);
         SendToStarted("Update");
