@@ -105,7 +105,7 @@ public static class Host
                 field.onEndEdit.Invoke(field.text);
                 break;
             case "click":
-                Send(Path(Rest(words, 1)), ExecuteEvents.pointerClickHandler, "takes no clicks");
+                Click(Path(Rest(words, 1)));
                 break;
             case "toggle":
                 Find<Toggle>(Word(words, 1)).isOn = OnOff(Word(words, 2));
@@ -183,14 +183,14 @@ public static class Host
         return data;
     }
 
-    static void Send<T>(GameObject target, ExecuteEvents.EventFunction<T> handler, string refusal) where T : IEventSystemHandler
+    static void Click(GameObject target)
     {
         PointerEventData data = Pointer(target);
         data.pointerPress = target;
         data.clickCount = 1;
-        if (!Execute(target, data, handler))
+        if (!Execute(target, data, ExecuteEvents.pointerClickHandler))
         {
-            throw new CommandException(Name(target) + " " + refusal + (target.activeInHierarchy ? "" : " (inactive)"));
+            throw new CommandException(Name(target) + " takes no clicks" + (target.activeInHierarchy ? "" : " (inactive)"));
         }
     }
 

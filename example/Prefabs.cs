@@ -1,6 +1,5 @@
 // The prefabs (registered with EngineStandIn.BuildPrefab), the placeholder art and the item database.
 using System;
-using System.Collections.Generic;
 using RootMotion.FinalIK;
 using UnityEngine;
 using UnityEngine.UI;
@@ -189,9 +188,10 @@ public static class Prefabs
         {
             root.AddComponent<RectTransform>();
             root.AddComponent<Image>();
-            root.AddComponent<ItemData>();
+            ItemData itemData = root.AddComponent<ItemData>();
             root.AddComponent<CanvasGroup>();
             Label("Count", root.transform, "");
+            Button("DropButton", root.transform, "Drop", itemData.DropItem);
         });
 
         CraftingItemPrefab = EngineStandIn.BuildPrefab("CraftingItem", root =>

@@ -124,6 +124,7 @@ public static class Scenes
         Make("EventSystem", null, typeof(EventSystem));
         GameObject camera = Make("Main Camera", null, new Vector3(0, 10, -10), typeof(Camera), typeof(EnableCameraDepthInForward), typeof(Limit30FPS));
         camera.tag = "MainCamera";
+        camera.transform.rotation = Quaternion.Euler(45, 0, 0);
         GameObject ground = Make("Ground", null);
         ground.tag = GroundTag;
         Box(ground, new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200));

@@ -75,13 +75,13 @@ internal static class Cloner {
     }
 
     // Clone remapping: Objects inside the clone are remapped, others kept; [Serializable] classes, arrays, Lists copied;
-    // delegates and other classes keep what the new instance's constructor gave them.
+    // other classes keep what the new instance's constructor gave them.
     static object CopyValue(object value, object fresh, Dictionary<object, object> map) {
         if (value is null) return null;
         if (value is Object unityObject) return map.TryGetValue(unityObject, out object mapped) ? mapped : unityObject;
         Type type = value.GetType();
         if (type.IsValueType || value is string) return value;
-        if (value is Delegate) return fresh;
+        if (value is Delegate call) return Rebind(call, map);
         if (map.TryGetValue(value, out object done)) return done;
         if (value is Array array) {
             Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
@@ -92,7 +92,10 @@ internal static class Cloner {
         if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
             IList copy = (IList)Activator.CreateInstance(type);
             map[value] = copy;
-            foreach (object item in (IList)value) copy.Add(CopyValue(item, null, map));
+            foreach (object item in (IList)value) {
+                object itemCopy = CopyValue(item, null, map);
+                if (itemCopy != null || item == null) copy.Add(itemCopy);
+            }
             return copy;
         }
         if ((type.Attributes & TypeAttributes.Serializable) != 0 && !type.FullName.StartsWith("System.")) {
@@ -102,6 +105,13 @@ internal static class Cloner {
             return copy;
         }
         return fresh ?? value;
+    }
+
+    // A call on an Object is a persistent (inspector) listener: it is kept, pointing at the clone's copy of its target.
+    // Other delegates (lambdas) are runtime listeners and are not copied.
+    static Delegate Rebind(Delegate call, Dictionary<object, object> map) {
+        if (!(call.Target is Object target) || call.GetInvocationList().Length != 1) return null;
+        return map.TryGetValue(target, out object mapped) ? Delegate.CreateDelegate(call.GetType(), mapped, call.Method) : call;
     }
 
     static object NewInstance(Type type) =>

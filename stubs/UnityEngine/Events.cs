@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0> (runtime listeners only).
+// Stand-in for Unity's UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T0>.
 using System;
 using System.Collections.Generic;
 
@@ -7,10 +7,10 @@ namespace UnityEngine.Events;
 public delegate void UnityAction();
 public delegate void UnityAction<T0>(T0 arg0);
 
-// Runtime listeners are not serialized: a clone has none.
+// A clone keeps the listeners that call a method of an Object (persistent ones), not lambdas (see Cloner).
 [Serializable]
 public abstract class UnityEventBase {
-    [NonSerialized] List<Delegate> m_Listeners;
+    List<Delegate> m_Listeners;
 
     protected List<Delegate> Listeners => m_Listeners ??= new List<Delegate>();
 

@@ -47,6 +47,8 @@ public static class Input {
 
     internal static void NextFrame() {
         s_Before = s_Now;
+        // A key tapped again in the frame right after a tap is pressed anew (down again), not held for two frames.
+        foreach (KeyCode key in s_Taps) if (!s_Held.Contains(key)) s_Before.Remove(key);
         s_Now = new HashSet<KeyCode>(s_Held);
         s_Now.UnionWith(s_Taps);
         s_Taps.Clear();
