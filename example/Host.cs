@@ -147,7 +147,12 @@ public static class Host
                 PhotonServerStandIn.AddRoom(Word(words, 1), (int)Number(Word(words, 2)), (int)Number(Word(words, 3)));
                 break;
             case "player":
+                // In the game, the new player's own NetworkMaster spawns their player, which reaches this client.
                 PhotonServerStandIn.JoinPlayer(Rest(words, 1));
+                if (NetworkMaster.Instance != null)
+                {
+                    PhotonServerStandIn.Instantiate(Rest(words, 1), NetworkMaster.Instance.playerPrefab.name, NetworkMaster.Instance.playerSpawnpoints[0].position, Quaternion.identity);
+                }
                 break;
             case "disconnect":
                 PhotonNetwork.Disconnect();

@@ -225,6 +225,7 @@ public static class Prefabs
     static void BuildPlayer(GameObject root)
     {
         Transform player = root.transform;
+        root.tag = "Player";
         PlayerController controller = root.AddComponent<PlayerController>();
         root.AddComponent<Rigidbody>();
         Box(root, new Vector3(0, 1, 0), new Vector3(0.6f, 2, 0.6f));

@@ -48,6 +48,16 @@ public abstract class GameTest : IDisposable
         return console.GetStringBuilder().ToString(start, console.GetStringBuilder().Length - start);
     }
 
+    /// <summary>
+    /// Plays as a guest, creates a server and waits until the local player has spawned.
+    /// </summary>
+    protected PlayerController EnterGame()
+    {
+        Run("click LoginCanvas/Login/GuestButton", "click MainMenu/ServerListPanel/CreateServerButton",
+            "text MainMenu/CreateServerPanel/ServerNameField Camp", "click MainMenu/CreateServerPanel/CreateButton", "wait 0.5");
+        return PlayerController.Instance;
+    }
+
     protected static T Find<T>(string name) where T : Component
     {
         return GameObject.Find(name).GetComponent<T>();

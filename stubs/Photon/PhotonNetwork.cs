@@ -128,7 +128,7 @@ public static class PhotonNetwork {
     public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data) =>
         isMasterClient ? Spawn(prefabName, position, rotation, 0, data) : null;
 
-    static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int ownerId, object[] data) {
+    internal static GameObject Spawn(string prefabName, Vector3 position, Quaternion rotation, int ownerId, object[] data) {
         GameObject prefab = Resources.Load<GameObject>(prefabName);
         if (prefab == null || prefab.GetComponent<PhotonView>() == null) {
             Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". It must be a registered prefab with a PhotonView.");
@@ -157,6 +157,12 @@ public static class PhotonServerStandIn {
         for (int i = 0; i < playerCount; i++) room.AddPlayer(new PhotonPlayer("Player" + (i + 1)));
         PhotonNetwork.rooms.Add(room);
         if (PhotonNetwork.insideLobby) PhotonNetwork.Broadcast("OnReceivedRoomListUpdate");
+    }
+
+    // What another player's PhotonNetwork.Instantiate does on this client: the object is theirs (isMine false).
+    public static GameObject Instantiate(string playerName, string prefabName, Vector3 position, Quaternion rotation) {
+        PhotonPlayer owner = PhotonNetwork.room?.players.Find(p => p.NickName == playerName);
+        return owner == null ? null : PhotonNetwork.Spawn(prefabName, position, rotation, owner.ID, null);
     }
 
     // Another player joins the room this client is in (OnPhotonPlayerConnected).
