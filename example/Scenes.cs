@@ -41,7 +41,6 @@ public static class Scenes
         Make("EventSystem", null, typeof(EventSystem));
         GameObject canvas = UI("LoginCanvas", null);
         GameLogin game = canvas.AddComponent<GameLogin>();
-        game.titleId = "VastSurvival";
         game.transitionSceneName = "VastMainMenu";
 
         Transform login = Panel("Login", canvas.transform, true).transform;

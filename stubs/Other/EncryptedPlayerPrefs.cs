@@ -6,7 +6,7 @@ using System.Text;
 using UnityEngine;
 
 public static class EncryptedPlayerPrefs {
-    static readonly byte[] secret = Encoding.UTF8.GetBytes("Vast-Survival-EncryptedPrefs-256");
+    static readonly byte[] secret = SHA256.HashData(Encoding.UTF8.GetBytes("EncryptedPlayerPrefs stand-in"));
     static readonly CultureInfo invariant = CultureInfo.InvariantCulture;
 
     public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
