@@ -70,7 +70,8 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
         // reaches players who join later, and value and armor travel as instantiation data.
         Vector3 dropPosition = PlayerController.Instance.myTransform.position + PlayerController.Instance.myTransform.forward * PlayerController.Instance.dropDistance;
         NetworkMaster.Instance.photonView.RPC("InstantiateOwned", PhotonTargets.AllBufferedViaServer, Item.model.name, dropPosition, Quaternion.identity, 0, new object[] { Item.value, Item.armor });
-        Destroy(gameObject);
+        Destroy();
+        Inventory.Instance.SaveLocalInventoryItems();
     }
 
     public void Destroy()

@@ -690,7 +690,11 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
                 }
 
                 if (hasValidAmmo)
+                {
                     this.photonView.RPC("ReloadWeapon", PhotonTargets.All);
+                    AmmoHandler.SaveAll();
+                    this.inventory.SaveLocalInventoryItems();
+                }
 
                 else
                     this.photonView.RPC("OutOfAmmo", PhotonTargets.All);

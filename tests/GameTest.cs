@@ -21,7 +21,13 @@ public abstract class GameTest : IDisposable
         Directory.CreateDirectory(dataFolder);
         Environment.SetEnvironmentVariable(EngineStandIn.DataFolderVariable, dataFolder);
         Console.SetOut(console);
-        Restart();
+        Start();
+    }
+
+    void Start()
+    {
+        Host.Start();
+        EngineStandIn.Frame();
     }
 
     /// <summary>
@@ -29,12 +35,8 @@ public abstract class GameTest : IDisposable
     /// </summary>
     protected void Restart()
     {
-        if (EngineStandIn.Roots().Count > 0)
-            EngineStandIn.Quit();
-        GUIMaster.isPaused = false;
-        PlayerController.skinColorIndex = 0;
-        Host.Start();
-        EngineStandIn.Frame();
+        EngineStandIn.Quit();
+        Start();
     }
 
     /// <summary>
