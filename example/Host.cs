@@ -422,38 +422,11 @@ public static class Host
         return value.ToString("0.##", CultureInfo.InvariantCulture);
     }
 
-    // ---- Words of a command line: split on spaces; "double quotes" keep spaces in a word ----
+    // ---- Words of a command line, split on spaces ----
 
     static List<string> Split(string line)
     {
-        List<string> words = new List<string>();
-        StringBuilder word = null;
-        bool quoted = false;
-        foreach (char c in line ?? "")
-        {
-            if (c == '"')
-            {
-                quoted = !quoted;
-                word = word ?? new StringBuilder();
-            }
-            else if (char.IsWhiteSpace(c) && !quoted)
-            {
-                if (word != null)
-                {
-                    words.Add(word.ToString());
-                }
-                word = null;
-            }
-            else
-            {
-                word = (word ?? new StringBuilder()).Append(c);
-            }
-        }
-        if (word != null)
-        {
-            words.Add(word.ToString());
-        }
-        return words;
+        return new List<string>((line ?? "").Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
     }
 
     static string Word(List<string> words, int index)
@@ -484,18 +457,11 @@ public static class Host
 
     static bool OnOff(string word)
     {
-        switch (word.ToLowerInvariant())
+        if (word != "on" && word != "off")
         {
-            case "on":
-            case "true":
-            case "1":
-                return true;
-            case "off":
-            case "false":
-            case "0":
-                return false;
+            throw new CommandException("'" + word + "' is not on or off");
         }
-        throw new CommandException("'" + word + "' is not on or off");
+        return word == "on";
     }
 
     // A KeyCode name, case-insensitive (E, Space, LeftShift, Mouse0, Escape...); a digit means Alpha0..9.
