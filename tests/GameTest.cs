@@ -27,7 +27,6 @@ public abstract class GameTest : IDisposable
     void Start()
     {
         Host.Start();
-        EngineStandIn.Frame();
     }
 
     /// <summary>

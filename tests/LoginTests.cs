@@ -88,6 +88,8 @@ public class LoginTests : GameTest
         Assert.Equal("bob", login.loginUserNameInputTextField.text);
         Assert.Equal("secret1", login.loginPasswordInputTextField.text);
         Assert.True(login.rememberMeToggle.isOn);
+        Run("toggle " + Login + "RememberMeToggle off");
+        Assert.False(login.rememberMeToggle.isOn);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ public class MenuTests : GameTest
 
     public MenuTests()
     {
-        Run("click LoginCanvas/Login/GuestButton", "wait 0.1");
+        Run("click LoginCanvas/Login/GuestButton");
     }
 
     static string ErrorText()
@@ -30,7 +30,8 @@ public class MenuTests : GameTest
         MainMenu menu = Find<MainMenu>("MainMenu");
         menu.loadingPanel.SetActive(true);
         string output = Run("dropdown MainMenu/RegionDropdown 3");
-        Assert.Contains("Joined lobby", output);
+        // The best region's lobby from Start, then the picked region's.
+        Assert.Equal(2, output.Split("Joined lobby").Length - 1);
         Assert.False(menu.loadingPanel.activeSelf);
         Assert.Equal(ServerRegion.Europe, (ServerRegion)menu.GetComponentInChildren<Dropdown>().value);
     }
@@ -96,7 +97,7 @@ public class MenuTests : GameTest
     {
         Run("click MainMenu/SkinColors/Dark");
         Restart();
-        Run("click LoginCanvas/Login/GuestButton", "wait 0.1");
+        Run("click LoginCanvas/Login/GuestButton");
         Assert.Equal(2, PlayerController.skinColorIndex);
         CreateServer("Camp", "");
         Run("wait 0.1");

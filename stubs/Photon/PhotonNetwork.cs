@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN's PhotonNetwork: a plain in-process server keeping rooms in memory, with this process as its one real client; callbacks are broadcast at once. Also PhotonServerStandIn (stand-in only): what other players do on that server.
+// Stand-in for Photon PUN's PhotonNetwork: a plain in-process server keeping rooms in memory, with this process as its one real client; callbacks arrive in the next frame. Also PhotonServerStandIn (stand-in only): what other players do on that server.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

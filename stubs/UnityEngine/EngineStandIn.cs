@@ -99,12 +99,7 @@ public static class EngineStandIn {
         Time.deltaTime = dt;
         Time.frameCount++;
         Input.NextFrame();
-        foreach (Behaviour behaviour in LiveBehaviours()) {
-            if (!behaviour.started && behaviour.awoken && IsRunning(behaviour)) {
-                behaviour.started = true;
-                Send(behaviour, "Start");
-            }
-        }
+        StartPending();
         Dispatching?.Invoke();
         SendToStarted("FixedUpdate");
         Physics.Step(dt);
@@ -126,9 +121,20 @@ public static class EngineStandIn {
             pendingScene = null;
             pendingOperation = null;
             LoadSceneNow(scene);
+            // The loaded scene is on screen, its Starts run, before the next input.
+            StartPending();
             if (operation != null) {
                 operation.isDone = true;
                 operation.progress = 1f;
+            }
+        }
+    }
+
+    static void StartPending() {
+        foreach (Behaviour behaviour in LiveBehaviours()) {
+            if (!behaviour.started && behaviour.awoken && IsRunning(behaviour)) {
+                behaviour.started = true;
+                Send(behaviour, "Start");
             }
         }
     }
