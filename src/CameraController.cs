@@ -30,6 +30,10 @@ public class CameraController : MonoBehaviour
 
     void Update()
     {
+        // Like the player's other input, the view stays still while paused or in the inventory.
+        if (GUIMaster.isPaused || Inventory.Instance.IsOpen)
+            return;
+
         yaw += CF2Input.GetAxis("Mouse X") * sensitivity;
         pitch = Mathf.Clamp(pitch - CF2Input.GetAxis("Mouse Y") * sensitivity, minPitch, maxPitch);
         transform.rotation = Quaternion.Euler(pitch, yaw, 0);

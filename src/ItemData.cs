@@ -67,7 +67,7 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     public void DropItem()
     {
         // Spawns the world model in front of the player on every client. The buffered RPC also
-        // reaches players who join later, and value and armor travel as instantiation data.
+        // reaches players who join later, and value and armor travel with it to the model's PickupItem.
         Vector3 dropPosition = PlayerController.Instance.myTransform.position + PlayerController.Instance.myTransform.forward * PlayerController.Instance.dropDistance;
         NetworkMaster.Instance.photonView.RPC("InstantiateOwned", PhotonTargets.AllBufferedViaServer, Item.model.name, dropPosition, Quaternion.identity, 0, new object[] { Item.value, Item.armor });
         Destroy();
@@ -151,6 +151,8 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
                     break;
                 case ItemType.Use:
                     UseItem();
+                    break;
+                case ItemType.Crafting:
                     break;
                 default:
                     PlayerController.Instance.Wear(Item.name, (int)Item.type);

@@ -280,6 +280,6 @@ public class NetworkMaster : Photon.PunBehaviour {
     [PunRPC]
     public void InstantiateOwned(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data) {
         GameObject obj = Resources.Load<GameObject>(prefabName);
-        Instantiate(obj, position, rotation);
+        Instantiate(obj, position, rotation).GetComponent<PickupItem>().SetItemData(data);
     }
 }

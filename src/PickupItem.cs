@@ -7,13 +7,20 @@ public class PickupItem : Photon.MonoBehaviour {
 
     int lastItemValue;
     int lastItemArmor;
+    bool hasItemData;
     Item item;
 
     void Awake() {
         if (photonView.isRuntimeInstantiated) {
-            lastItemValue = (int)photonView.instantiationData[0];
-            lastItemArmor = (int)photonView.instantiationData[1];
+            SetItemData(photonView.instantiationData);
         }
+    }
+
+    // Value and armor the item carries: network instantiation data, or a dropped item's.
+    public void SetItemData(object[] data) {
+        lastItemValue = (int)data[0];
+        lastItemArmor = (int)data[1];
+        hasItemData = true;
     }
 
     void Start () {
@@ -32,7 +39,7 @@ public class PickupItem : Photon.MonoBehaviour {
     }
 
     public Item GetItem() {
-        if(photonView.isRuntimeInstantiated) {
+        if(hasItemData) {
             item.value = lastItemValue;
             item.armor = lastItemArmor;
         }

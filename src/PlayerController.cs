@@ -409,8 +409,8 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
             {
                 if (ControlFreak2.CF2Input.GetMouseButtonDown(0))
                 {
-                    if ((this.isRisingFist && Time.time - this.punshAttackTime > this.nextAttackTime) ||
-                       (this.isMeleeReady && Time.time - this.EquippedWeapon.attackTime > this.nextAttackTime))
+                    if ((this.isRisingFist && Time.time > this.nextAttackTime) ||
+                       (this.isMeleeReady && Time.time > this.nextAttackTime))
                     {
                         this.photonView.RPC("PunchOrMelee", PhotonTargets.AllBuffered);
 
@@ -441,7 +441,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
 
                     else
                     {
-                        if (Time.time - this.EquippedWeapon.fireRate > this.nextFireTime && !this.IsPlaying(3, "Reload"))
+                        if (Time.time > this.nextFireTime && !this.IsPlaying(3, "Reload"))
                         {
                             this.bulletPosition = hit.transform == null ? Vector3.zero : hit.point;
                             this.Fire(hit);

@@ -155,16 +155,17 @@ public class GameTests : GameTest
     public void TheInventoryFreesTheCursorAndStopsThePlayerAndEscapePauses()
     {
         PlayerController player = EnterGame();
-        Run("key I", "hold W", "wait 0.5");
+        Run("key I", "mouse 90 0", "hold W", "wait 0.5");
         Assert.True(Inventory.Instance.IsOpen);
         Assert.Equal(CursorLockMode.None, Cursor.lockState);
         Assert.Equal(Vector3.zero, player.transform.position);
         Run("release W", "key I");
         Assert.False(Inventory.Instance.IsOpen);
         Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
-        Run("key Escape", "hold W", "wait 0.5", "release W");
+        Run("key Escape", "mouse 90 0", "hold W", "wait 0.5", "release W");
         Assert.True(GUIMaster.isPaused);
         Assert.Equal(Vector3.zero, player.transform.position);
+        Assert.Equal(0f, player.transform.Find("CameraController").eulerAngles.y);
     }
 
     [Fact]
@@ -196,9 +197,9 @@ public class GameTests : GameTest
     public void FistsPunchAnotherPlayerAtTheAttackRate()
     {
         EnterGame();
-        Run("player Bob", "hold W", "wait 1", "release W", "mouse 180 0", "wait 1", "key F", "wait 0.5", "key Mouse0", "key Mouse0", "wait 3");
+        Run("player Bob", "hold W", "wait 1", "release W", "mouse 180 0", "wait 1", "key F", "wait 0.5", "key Mouse0", "key Mouse0", "wait 2.1", "key Mouse0", "wait 3");
         PlayerController bob = System.Array.Find(Object.FindObjectsOfType<PlayerController>(), p => !p.IsMine);
-        Assert.Equal(1, Count("BloodEffect(Clone)"));
+        Assert.Equal(2, Count("BloodEffect(Clone)"));
         Assert.Equal("GotHit", bob.myAudioSource.lastPlayed.name);
     }
 
@@ -206,7 +207,9 @@ public class GameTests : GameTest
     public void HoldingTheMouseFiresTheMagazineThenRunsDry()
     {
         PlayerController player = EnterWith("0\nHammer\n0\n", "1\nRifle\n0\n");
-        string output = Run("mouse 90 0", "key F", "wait 1", "hold Mouse0", "wait 3", "release Mouse0", "wait 0.5");
+        string output = Run("mouse 90 0", "key F", "wait 1", "hold Mouse0", "wait 0.45");
+        Assert.Equal(4, Count("MuzzleFlash(Clone)"));
+        output += Run("wait 3", "release Mouse0", "wait 0.5");
         Assert.Equal(0, player.weapons[1].ammo.currentAmmo);
         Assert.Equal(10, Count("MuzzleFlash(Clone)"));
         Assert.Equal(10, Count("WoodDecal(Clone)"));

@@ -122,12 +122,14 @@ public class InventoryTests : GameTest
         Enter();
         Put(Apple, 25, 0, SlotContainer.QuickAccess);
         Put(Jacket, 0, 1, SlotContainer.QuickAccess);
+        Put(Wood, 5, 2, SlotContainer.QuickAccess);
         float hunger = player.hunger;
         Assert.Contains("Apple has been used!", Run("click " + Quick + "0/0"));
         Assert.InRange(player.hunger - hunger, 24.9f, 25f);
         Assert.True(inv.QuickAccessSlots[0].IsEmpty);
         Run("click " + Quick + "1/0");
         Assert.True(player.equipment.Find("Jacket/Jacket").gameObject.activeSelf);
+        Assert.DoesNotContain("Exception", Run("click " + Quick + "2/0"));
     }
 
     [Fact]
@@ -140,6 +142,7 @@ public class InventoryTests : GameTest
         PickupItem dropped = Object.FindObjectsOfType<PickupItem>().Single(p => p.itemID == Wood);
         Vector3 at = dropped.transform.position;
         Assert.InRange(Vector3.Distance(new Vector3(front.x, 0, front.z), new Vector3(at.x, 0, at.z)), 0f, 0.05f);
+        Assert.Equal(7, dropped.GetItem().value);
         Assert.True(inv.InventorySlots[1].IsEmpty);
         Assert.DoesNotContain("Wood", EncryptedPlayerPrefs.GetString("InventoryItems"));
     }
