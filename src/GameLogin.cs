@@ -185,6 +185,7 @@ public class GameLogin : MonoBehaviour
                 },
                 (updateUserTitleDisplayNameError) =>
                 {
+                    registerErrorText.text = updateUserTitleDisplayNameError.ErrorMessage;
                 });
 
             },
@@ -211,6 +212,9 @@ public class GameLogin : MonoBehaviour
                  {
                      registerErrorText.text = userNameAlreadyExists;
                  }
+
+                 else
+                     registerErrorText.text = "Unknown Error.";
 
              });
         }

@@ -182,9 +182,10 @@ public class Inventory : MonoBehaviour
                     int index = int.Parse(itemsIdsNames[i]);
                     string itemName = itemsIdsNames[i + 1];
                     int itemValue = int.Parse(itemsIdsNames[i + 2]);
-                    // An unknown name makes GetItemByName return null, so the next line throws.
-                    // The catch then ends this section and keeps the items already placed.
+                    // An unknown name makes GetItemByName return null; that entry is skipped.
                     Item its = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (its == null)
+                        continue;
                     its.value = itemValue;
                     AddItem(its, index, SlotContainer.Inventory);
                 }
@@ -203,6 +204,8 @@ public class Inventory : MonoBehaviour
                     string itemName = itemsIdsNames[i + 1];
                     int itemValue = int.Parse(itemsIdsNames[i + 2]);
                     Item its = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (its == null)
+                        continue;
                     its.value = itemValue;
                     AddItem(its, index, SlotContainer.Equipment);
                     // AddItem only places the icon. Equip applies the worn item to the player,
@@ -224,6 +227,8 @@ public class Inventory : MonoBehaviour
                     string itemName = quickAccessItemsIdsNames[i + 1];
                     int itemValue = int.Parse(quickAccessItemsIdsNames[i + 2]);
                     Item its = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (its == null)
+                        continue;
                     its.value = itemValue;
                     AddItem(its, index, SlotContainer.QuickAccess);
                 }
@@ -426,8 +431,8 @@ public class Inventory : MonoBehaviour
 
     /// <summary>
     /// Tops up same-named stacks in slot order up to maxStack, then places any remainder in the
-    /// first empty bag slot. Example: with maxStack 10, stacks of 7 and 9, adding 5 puts 3 in the
-    /// first, 1 in the second, and 1 in a new slot.
+    /// first empty unlocked bag slot. Example: with maxStack 10, stacks of 7 and 9, adding 5 puts 3
+    /// in the first, 1 in the second, and 1 in a new slot.
     /// </summary>
     public void AddItem(Item newItem)
     {
@@ -464,7 +469,7 @@ public class Inventory : MonoBehaviour
         }
         if(!isStackAdded)
         {
-            for (int i = 0; i < InventorySlots.Count; i++)
+            for (int i = 0; i < maxSlots; i++)
             {
                 if (InventorySlots[i].IsEmpty)
                 {
@@ -702,11 +707,15 @@ public class Inventory : MonoBehaviour
 
     /// <summary>
     /// Consumes each requirement from bag stacks in slot order, then adds a copy of the recipe
-    /// item.
+    /// item. A full bag refuses.
     /// </summary>
     public void OnCraftButtonClicked(Button sender, Item craftingItem)
     {
-        if(HasAllCraftingRequirements(craftingItem))
+        if (IsFull())
+        {
+            print("Inventory is full!");
+        }
+        else if(HasAllCraftingRequirements(craftingItem))
         {
             // isItemTaken counts the units already taken for each requirement.
             int[] isItemTaken = new int[craftingItem.craftingRequirements.Length];

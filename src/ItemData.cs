@@ -125,13 +125,15 @@ public class ItemData : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     public void OnEndDrag(PointerEventData eventData)
     {
         print("ENDDRAG");
-        // If nothing set HasBeenDropped, the icon returns to its original slot. The flag is reset
-        // for the next drag.
+        // If nothing set HasBeenDropped, the icon returns to its original slot, and to the player
+        // if that slot is an equipment slot. The flag is reset for the next drag.
         if (!HasBeenDropped)
         {
             Slot.ItemData = this;
             RectTransform.SetParent(Slot.RectTransform, false);
             RectTransform.position = Slot.RectTransform.position;
+            if (Slot is EquipmentSlot)
+                ((EquipmentSlot)Slot).Equip(this);
         }
         myImage.raycastTarget = true;
         HasBeenDropped = false;

@@ -41,8 +41,12 @@ public class NetworkMaster : Photon.PunBehaviour {
 
     void Start() {
         CreatePlayer();
-        SpawnAnimals();
-        SpawnItems();
+
+        // Only the master populates the world; the others see its objects.
+        if (PhotonNetwork.isMasterClient) {
+            SpawnAnimals();
+            SpawnItems();
+        }
     }
 
     public void Update() {

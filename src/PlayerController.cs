@@ -299,7 +299,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
             this.horizontal = ControlFreak2.CF2Input.GetAxis("Horizontal");
             this.vertical = ControlFreak2.CF2Input.GetAxis("Vertical");
 
-            this.IsMoving = (this.horizontal != 0 && this.vertical != 0);
+            this.IsMoving = (this.horizontal != 0 || this.vertical != 0);
             this.isRunning = ControlFreak2.CF2Input.GetKey(KeyCode.LeftShift) &&
                              this.vertical > 0 && this.horizontal == 0;
 
@@ -435,8 +435,12 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
                 {
                     if (this.EquippedWeapon.ammo.currentAmmo <= 0)
                     {
-                        this.photonView.RPC("OutOfAmmo", PhotonTargets.All);
-                        print("No ammo");
+                        if (Time.time > this.nextFireTime)
+                        {
+                            this.photonView.RPC("OutOfAmmo", PhotonTargets.All);
+                            print("No ammo");
+                            this.nextFireTime = Time.time + this.EquippedWeapon.fireRate;
+                        }
                     }
 
                     else
@@ -520,6 +524,9 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
                 this.crosshair.enabled = IsAiming;
                 this.crosshair.sprite = EquippedWeapon.crosshair;
             }
+
+            else
+                this.crosshair.enabled = false;
         }
 
         this.tpsAnimator.SetLayerWeight(1, this.fistWeight);
@@ -780,7 +787,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
 
                     if (hit.transform.GetComponent<PlayerController>())
                         hit.transform.GetComponent<PhotonView>().RPC("ApplyDamage", PhotonTargets.AllBufferedViaServer,
-                            this.IsAiming ? this.EquippedWeapon.hitDamage : this.punchHitDamage, true);
+                            this.IsHoldingWeapon ? this.EquippedWeapon.hitDamage : this.punchHitDamage, true);
 
                     break;
 
@@ -972,7 +979,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
     {
         this.isScoping = !this.isScoping;
 
-        if(this.IsMine && this.isScoping == true)
+        if(this.IsMine && this.isScoping == true && this.IsHoldingWeapon)
             this.weaponSway.SetSway(this.EquippedWeapon.aimPosition);
     }
 

@@ -39,7 +39,7 @@ public abstract class Slot : MonoBehaviour, IDropHandler
             itemData.Slot = this;
             ItemData = itemData;
         }
-        else if (itemData.Item.IsStackable && itemData.Item.name == ItemData.name)
+        else if (itemData.Item.IsStackable && itemData.Item.name == ItemData.Item.name)
         {
             // This is the room left in the target stack, e.g. maxStack 10 and value 7 give 3.
             int amountForMerge = ItemData.Item.maxStack - ItemData.Item.value;

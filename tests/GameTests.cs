@@ -50,6 +50,11 @@ public class GameTests : GameTest
         PickupItem[] items = Object.FindObjectsOfType<PickupItem>();
         Assert.Equal(25, System.Array.Find(items, i => i.name == "Apple").GetItem().value);
         Assert.Equal(30, System.Array.Find(items, i => i.name == "Jacket").GetItem().armor);
+        // A player joining another's room leaves the world to its master.
+        Restart();
+        Run("click LoginCanvas/Login/GuestButton", "room Arena[p/] 1 8", "click MainMenu/ServerListPanel/Servers/0/JoinButton", "wait 0.5");
+        Assert.NotNull(PlayerController.Instance);
+        Assert.Empty(Object.FindObjectsOfType<PickupItem>());
     }
 
     [Fact]
@@ -197,10 +202,27 @@ public class GameTests : GameTest
     public void FistsPunchAnotherPlayerAtTheAttackRate()
     {
         EnterGame();
-        Run("player Bob", "hold W", "wait 1", "release W", "mouse 180 0", "wait 1", "key F", "wait 0.5", "key Mouse0", "key Mouse0", "wait 2.1", "key Mouse0", "wait 3");
+        Run("player Bob", "hold W", "wait 1", "release W", "mouse 180 0", "wait 1");
         PlayerController bob = System.Array.Find(Object.FindObjectsOfType<PlayerController>(), p => !p.IsMine);
+        DamageLog damage = bob.gameObject.AddComponent<DamageLog>();
+        Assert.DoesNotContain("Exception", Run("key G", "key G"));
+        Run("key F", "wait 0.5", "key Mouse0", "key Mouse0", "wait 2.1", "key Mouse0", "wait 3");
         Assert.Equal(2, Count("BloodEffect(Clone)"));
         Assert.Equal("GotHit", bob.myAudioSource.lastPlayed.name);
+        Run("key I", "drag " + Bag + "0/0 " + Equipment + "0", "key I", "key Mouse0", "wait 1");
+        Assert.Equal(new[] { 10, 10, 25 }, damage.amounts);
+    }
+
+    // Records the damage another player's client receives.
+    class DamageLog : MonoBehaviour
+    {
+        public System.Collections.Generic.List<int> amounts = new System.Collections.Generic.List<int>();
+
+        [PunRPC]
+        void ApplyDamage(int amount, bool playHit)
+        {
+            amounts.Add(amount);
+        }
     }
 
     [Fact]
@@ -213,7 +235,7 @@ public class GameTests : GameTest
         Assert.Equal(0, player.weapons[1].ammo.currentAmmo);
         Assert.Equal(10, Count("MuzzleFlash(Clone)"));
         Assert.Equal(10, Count("WoodDecal(Clone)"));
-        Assert.Contains("No ammo", output);
+        Assert.Equal(19, output.Split("Magazine is empty").Length - 1);
         Assert.Equal("RifleEmpty", player.myAudioSource.lastPlayed.name);
     }
 
@@ -250,6 +272,8 @@ public class GameTests : GameTest
         Run("key I", "drag " + Bag + "0/0 " + Equipment + "0");
         Assert.True(player.weapons[0].fpsWeapon.activeSelf);
         Assert.True(player.weapons[0].tpsWeapon.activeSelf);
+        Run("drag " + Equipment + "0/0 InventoryCanvas");
+        Assert.True(player.weapons[0].fpsWeapon.activeSelf);
         Assert.Contains("wearing Jacket", Run("drag " + Bag + "1/0 " + Equipment + "1"));
         Assert.True(player.equipment.Find("Jacket/Jacket").gameObject.activeSelf);
         Run("drag " + Equipment + "0/0 " + Bag + "5", "drag " + Equipment + "1/0 " + Bag + "6");

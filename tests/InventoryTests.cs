@@ -65,6 +65,8 @@ public class InventoryTests : GameTest
             Add(Rifle, 0);
         }
         Assert.True(inv.IsFull());
+        Assert.Contains("Inventory is full!", Run("key I", "click " + Craft + "ToolsButton/ToolsScrollView/0/0/0/CraftButton"));
+        Assert.Equal(new[] { 6, 3 }, Values(1, 2));
         Assert.True(inv.InventorySlots[12].IsEmpty);
     }
 
@@ -314,12 +316,12 @@ public class InventoryTests : GameTest
     }
 
     [Fact]
-    public void AnUnknownSavedItemEndsOnlyItsOwnSection()
+    public void AnUnknownSavedItemIsSkipped()
     {
         EncryptedPlayerPrefs.SetString("InventoryItems", "0\nHammer\n0\n1\nBogus\n5\n2\nWood\n3\n");
         EncryptedPlayerPrefs.SetString("QuickAccessItems", "1\nApple\n20\n");
         Enter();
-        Assert.Equal(new[] { "Hammer", null, null }, new[] { Name(0), Name(1), Name(2) });
+        Assert.Equal(new[] { "Hammer", null, "Wood" }, new[] { Name(0), Name(1), Name(2) });
         Assert.Equal(20, inv.QuickAccessSlots[1].ItemData.Item.value);
     }
 
