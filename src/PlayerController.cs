@@ -85,11 +85,11 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
     public Transform equipment;
     internal Transform myTransform;
 
-    private new Rigidbody myRigidbody;
+    private Rigidbody myRigidbody;
     private Animator fpsAnimator;
     private Animator tpsAnimator;
     private AimIK aimIK;
-    private LookAtIK lookAtAK;
+    private LookAtIK lookAtIK;
     public AudioSource myAudioSource;
     private FootStep currentFootStep;
     private Image crosshair;
@@ -160,7 +160,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
         this.tpsControllerChild = this.tpsController.FindChild("TPSControllerChild").gameObject;
         this.tpsCameraHolder = this.cameraControllerTransform.FindChild("TPSCameraHolder").gameObject;
         this.aimIK = this.tpsController.GetComponent<AimIK>();
-        this.lookAtAK = this.tpsController.GetComponent<LookAtIK>();
+        this.lookAtIK = this.tpsController.GetComponent<LookAtIK>();
 
         this.networkMaster = GameObject.Find("NetworkMaster").GetComponent<NetworkMaster>();
         this.guiMaster = GameObject.Find("GUIMaster").GetComponent<GUIMaster>();
@@ -185,7 +185,7 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
         this.crosshair = GameObject.Find("Crosshair").GetComponent<Image>();
 
         aimIK.Disable();
-        lookAtAK.Disable();
+        lookAtIK.Disable();
         this.cameraController.Initialize();
 
         this.fpsCameraTransform = cameraController.fpsCamera.transform;
@@ -533,8 +533,8 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
         this.tpsAnimator.SetLayerWeight(2, this.meleeWeight);
         this.tpsAnimator.SetLayerWeight(3, this.gunWeight);
 
-        this.lookAtAK.solver.SetIKPosition(lookAtTargetPosition);
-        this.lookAtAK.solver.Update();
+        this.lookAtIK.solver.SetIKPosition(lookAtTargetPosition);
+        this.lookAtIK.solver.Update();
 
         if (IsAiming)
         {
@@ -668,30 +668,30 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
             {
                 bool hasValidAmmo = false;
 
-                foreach (var item in this.inventory.InventorySlots)
+                foreach (var slot in this.inventory.InventorySlots)
                 {
-                    if (item.IsEmpty)
+                    if (slot.IsEmpty)
                         continue;
 
-                    var itemData = item.ItemData.Item;
+                    var item = slot.ItemData.Item;
 
-                    if (itemData.type == ItemType.Use && itemData.name == this.EquippedWeapon.ammo.name)
+                    if (item.type == ItemType.Use && item.name == this.EquippedWeapon.ammo.name)
                     {
                         hasValidAmmo = true;
-                        var cachedCurrentAmmo = this.EquippedWeapon.ammo.maximumAmmo - this.EquippedWeapon.ammo.currentAmmo;
+                        var missingAmmo = this.EquippedWeapon.ammo.maximumAmmo - this.EquippedWeapon.ammo.currentAmmo;
 
-                        if (itemData.value > cachedCurrentAmmo)
+                        if (item.value > missingAmmo)
                         {
-                            this.EquippedWeapon.ammo.currentAmmo += cachedCurrentAmmo;
-                            itemData.value -= cachedCurrentAmmo;
-                            item.ItemData.UpdateItemCountText();
+                            this.EquippedWeapon.ammo.currentAmmo += missingAmmo;
+                            item.value -= missingAmmo;
+                            slot.ItemData.UpdateItemCountText();
                             break;
                         }
 
                         else
                         {
-                            this.EquippedWeapon.ammo.currentAmmo += itemData.value;
-                            item.ItemData.Destroy();
+                            this.EquippedWeapon.ammo.currentAmmo += item.value;
+                            slot.ItemData.Destroy();
                         }
                     }
                 }
@@ -725,12 +725,12 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
                     if (item.value > 0)
                     {
                         this.photonView.RPC("ReloadWeapon", PhotonTargets.All);
-                        var currentAmmo = this.EquippedWeapon.ammo.maximumAmmo - this.EquippedWeapon.ammo.currentAmmo;
+                        var missingAmmo = this.EquippedWeapon.ammo.maximumAmmo - this.EquippedWeapon.ammo.currentAmmo;
 
-                        if (item.value > currentAmmo)
+                        if (item.value > missingAmmo)
                         {
-                            this.EquippedWeapon.ammo.currentAmmo += currentAmmo;
-                            item.value -= currentAmmo;
+                            this.EquippedWeapon.ammo.currentAmmo += missingAmmo;
+                            item.value -= missingAmmo;
                             itemData.UpdateItemCountText();
                         }
 
@@ -1086,25 +1086,25 @@ public class PlayerController : Photon.MonoBehaviour, IUTCPhysicsIgnored
 
     private void DamageArmor(ref int amount)
     {
-        foreach (var item in this.inventory.EquipmentSlots)
+        foreach (var slot in this.inventory.EquipmentSlots)
         {
-            if (item.IsEmpty)
+            if (slot.IsEmpty)
                 continue;
 
-            var itemData = item.ItemData.Item;
+            var item = slot.ItemData.Item;
 
-            if (itemData.armor == 0)
+            if (item.armor == 0)
                 continue;
 
-            if (amount > itemData.armor)
+            if (amount > item.armor)
             {
-                amount -= itemData.armor;
-                itemData.armor = 0;
+                amount -= item.armor;
+                item.armor = 0;
             }
 
             else
             {
-                itemData.armor -= amount;
+                item.armor -= amount;
                 amount = 0;
                 break;
             }
