@@ -183,11 +183,11 @@ public class Inventory : MonoBehaviour
                     string itemName = itemsIdsNames[i + 1];
                     int itemValue = int.Parse(itemsIdsNames[i + 2]);
                     // An unknown name makes GetItemByName return null; that entry is skipped.
-                    Item its = ItemDatabase.Instance.GetItemByName(itemName);
-                    if (its == null)
+                    Item item = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (item == null)
                         continue;
-                    its.value = itemValue;
-                    AddItem(its, index, SlotContainer.Inventory);
+                    item.value = itemValue;
+                    AddItem(item, index, SlotContainer.Inventory);
                 }
             }
             catch { }
@@ -203,11 +203,11 @@ public class Inventory : MonoBehaviour
                     int index = int.Parse(itemsIdsNames[i]);
                     string itemName = itemsIdsNames[i + 1];
                     int itemValue = int.Parse(itemsIdsNames[i + 2]);
-                    Item its = ItemDatabase.Instance.GetItemByName(itemName);
-                    if (its == null)
+                    Item item = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (item == null)
                         continue;
-                    its.value = itemValue;
-                    AddItem(its, index, SlotContainer.Equipment);
+                    item.value = itemValue;
+                    AddItem(item, index, SlotContainer.Equipment);
                     // AddItem only places the icon. Equip applies the worn item to the player,
                     // using the ItemData that AddItem registered on the slot.
                     EquipmentSlots[index].Equip(EquipmentSlots[index].ItemData);
@@ -226,11 +226,11 @@ public class Inventory : MonoBehaviour
                     int index = int.Parse(quickAccessItemsIdsNames[i]);
                     string itemName = quickAccessItemsIdsNames[i + 1];
                     int itemValue = int.Parse(quickAccessItemsIdsNames[i + 2]);
-                    Item its = ItemDatabase.Instance.GetItemByName(itemName);
-                    if (its == null)
+                    Item item = ItemDatabase.Instance.GetItemByName(itemName);
+                    if (item == null)
                         continue;
-                    its.value = itemValue;
-                    AddItem(its, index, SlotContainer.QuickAccess);
+                    item.value = itemValue;
+                    AddItem(item, index, SlotContainer.QuickAccess);
                 }
             }
             catch { }
@@ -717,8 +717,8 @@ public class Inventory : MonoBehaviour
         }
         else if(HasAllCraftingRequirements(craftingItem))
         {
-            // isItemTaken counts the units already taken for each requirement.
-            int[] isItemTaken = new int[craftingItem.craftingRequirements.Length];
+            // takenAmounts counts the units already taken for each requirement.
+            int[] takenAmounts = new int[craftingItem.craftingRequirements.Length];
             for (int i = 0; i < craftingItem.craftingRequirements.Length; i++)
             {
                 CraftingRequirement craftingRequirement = craftingItem.craftingRequirements[i];
@@ -731,7 +731,7 @@ public class Inventory : MonoBehaviour
                     if (inventoryItem.name != craftingRequirement.name)
                         continue;
 
-                    int remainingAmount = craftingRequirement.amount - isItemTaken[i];
+                    int remainingAmount = craftingRequirement.amount - takenAmounts[i];
                     // Example: 5 wood needed from stacks of 3 and 4. The 3-stack is destroyed,
                     // then 2 are taken from the 4-stack, leaving 2. A stack holding exactly the
                     // remaining amount is destroyed rather than left at 0.
@@ -743,10 +743,10 @@ public class Inventory : MonoBehaviour
                     }
                     else
                     {
-                        isItemTaken[i] += inventoryItem.value;
+                        takenAmounts[i] += inventoryItem.value;
                         InventorySlots[j].ItemData.Destroy();
                         
-                        if (isItemTaken[i] >= craftingRequirement.amount)
+                        if (takenAmounts[i] >= craftingRequirement.amount)
                             break;
                     }
                 }
@@ -762,12 +762,12 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// A satisfied requirement is marked -1. Otherwise hasItems holds the partial total found. An
-    /// empty requirement list returns true.
+    /// A satisfied requirement is marked -1. Otherwise foundAmounts holds the partial total found.
+    /// An empty requirement list returns true.
     /// </summary>
     bool HasAllCraftingRequirements(Item craftingItem)
     {
-        int[] hasItems = new int[craftingItem.craftingRequirements.Length];
+        int[] foundAmounts = new int[craftingItem.craftingRequirements.Length];
         List<Item> items = new List<Item>();
         for (int i = 0; i < craftingItem.craftingRequirements.Length; i++)
         {
@@ -785,24 +785,24 @@ public class Inventory : MonoBehaviour
                 // summed until they reach the amount.
                 if (inventoryItem.value >= craftingRequirement.amount)
                 {
-                    hasItems[i] = -1;
+                    foundAmounts[i] = -1;
                     break;
                 }
                 else
                 {
-                    hasItems[i] += inventoryItem.value;
-                    if (hasItems[i] >= craftingRequirement.amount)
+                    foundAmounts[i] += inventoryItem.value;
+                    if (foundAmounts[i] >= craftingRequirement.amount)
                     {
-                        hasItems[i] = -1;
+                        foundAmounts[i] = -1;
                         break;
                     }
                 }
             }
         }
 
-        for (int i = 0; i < hasItems.Length; i++)
+        for (int i = 0; i < foundAmounts.Length; i++)
         {
-            if (hasItems[i] != -1)
+            if (foundAmounts[i] != -1)
                 return false;
         }
         return true;
