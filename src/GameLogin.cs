@@ -239,8 +239,7 @@ public class GameLogin : MonoBehaviour
 
     bool IsValidEmail()
     {
-        bool value = Regex.IsMatch(registerEmailInputTextField.text, pattern);
-        return value;
+        return Regex.IsMatch(registerEmailInputTextField.text, pattern);
     }
 
     bool IsValidPassword()

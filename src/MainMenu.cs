@@ -141,7 +141,7 @@ public class MainMenu : Photon.PunBehaviour {
 
         if (rooms != null && rooms.Length > 0) {
             for (int i = 0; i < rooms.Length; i++) {
-                Transform server = (Transform)Instantiate(serverPrefab, serversParent.position, Quaternion.identity);
+                Transform server = Instantiate(serverPrefab, serversParent.position, Quaternion.identity);
                 PopulateServer(server, rooms[i]);
             }
         }

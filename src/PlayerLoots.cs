@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class PlayerLoots : Photon.MonoBehaviour
 {
-    public PlayerLoots() { }
-
     public Item[] Items { get; set; }
 
     void Awake()

@@ -3,8 +3,6 @@ using UnityEngine.EventSystems;
 
 public class QuickAccessSlot : Slot
 {
-    public QuickAccessSlot() : base() { }
-
     public override void OnDrop(PointerEventData eventData)
     {
         base.OnDrop(eventData);

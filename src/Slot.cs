@@ -11,10 +11,6 @@ public abstract class Slot : MonoBehaviour, IDropHandler
 
     public bool IsEmpty { get { return ItemData == null; } }
 
-    protected Slot() : base()
-    {
-    }
-
     public virtual void Initialize(int index, RectTransform parent)
     {
         RectTransform = transform as RectTransform;
