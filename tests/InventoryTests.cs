@@ -34,7 +34,7 @@ public class InventoryTests : GameTest
     void Wear(int bagSlot, int gearSlot) => Run("key I", "drag " + Bag + bagSlot + "/0 " + Gear + gearSlot, "key I");
     void WalkToTree() => Run("mouse 90 0", "hold W", "wait 1.4", "release W");
 
-    // ---- one test per job (28 to 38) ----
+    // ---- The inventory, crafting, gathering, building, the small components and the HUD ----
 
     [Fact]
     public void TheInventoryBuildsItsSlotsAndTheTabsSwitchCraftingLists()
@@ -228,7 +228,7 @@ public class InventoryTests : GameTest
         Assert.All(both, c => Assert.False(c.GetComponent<ColorCorrectionCurves>().enabled));
     }
 
-    // ---- the rules the jobs rest on ----
+    // ---- Stacking, crafting, armor, ammo and saved data in detail ----
 
     [Fact]
     public void DropsMergeWithLeftoverMergeWholeSwapAndLockedSlotsRefuse()
